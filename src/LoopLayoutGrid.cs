@@ -114,9 +114,6 @@ namespace UnityEngine.UI
             {
                 for (r = bottom; r < top; r++)
                 {
-                    if (index >= totalCount)
-                        break;
-
                     for (c = left; c < right; c++)
                     {
                         // Slots past the last row or column wrap back by one pool width so they
@@ -130,9 +127,6 @@ namespace UnityEngine.UI
             {
                 for (c = left; c < right; c++)
                 {
-                    if (index >= totalCount)
-                        break;
-
                     for (r = bottom; r < top; r++)
                     {
                         Create(index, c >= cols ? c - visualCols : c, r >= rows ? r - visualRows : r); index++;
@@ -374,8 +368,8 @@ namespace UnityEngine.UI
 
                     visualRows = rows;
                     // The pool covers the visible cells plus two spare columns for partly shown
-                    // edges, and one more when the view is no wider than a cell.
-                    visualCols = Mathf.CeilToInt((visualAreaSize.x - cellSize.x) / size.x) + 2 + (visualAreaSize.x <= cellSize.x ? 1 : 0);
+                    // edges, and one more when the view is no wider than a cell, within the grid.
+                    visualCols = Mathf.Min(cols, Mathf.CeilToInt((visualAreaSize.x - cellSize.x) / size.x) + 2 + (visualAreaSize.x <= cellSize.x ? 1 : 0));
                     break;
                 case Axis.Vertical:
                     cols = Mathf.FloorToInt((cachTrs.rect.width - cellSize.x) / size.x) + 1;
@@ -385,7 +379,7 @@ namespace UnityEngine.UI
                     cachTrs.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size.y * rows - spacing.y);
 
                     visualCols = cols;
-                    visualRows = Mathf.CeilToInt((visualAreaSize.y - cellSize.y) / size.y) + 2 + (visualAreaSize.y <= cellSize.y ? 1 : 0);
+                    visualRows = Mathf.Min(rows, Mathf.CeilToInt((visualAreaSize.y - cellSize.y) / size.y) + 2 + (visualAreaSize.y <= cellSize.y ? 1 : 0));
                     break;
                 default:
                     break;
