@@ -76,7 +76,73 @@ static class Program
         Print("totalCount 7, Reset: content " + content.rect.size + ", pool " + (content.childCount - 1) + ":");
     }
 
+    static ScrollRect MakePages(RectTransform canvas, float contentWidth)
+    {
+        RectTransform view = Make("Pages", canvas);
+        view.sizeDelta = new Vector2(300, 200);
+        RectTransform content = Make("Strip", view);
+        content.anchorMin = Vector2.zero;
+        content.anchorMax = new Vector2(0, 1);
+        content.pivot = new Vector2(0, 0.5f);
+        content.sizeDelta = new Vector2(contentWidth, 0);
+        RectTransform indicators = Make("Indicators", canvas);
+        indicators.gameObject.AddComponent<ToggleGroup>();
+        RectTransform dot = Make("Dot", indicators);
+        dot.gameObject.SetActive(false);
+
+        ScrollRect scroll = view.gameObject.AddComponent<ScrollRect>();
+        scroll.content = content;
+        PageView pages = view.gameObject.AddComponent<PageView>();
+        pages.cacheTransform = content;
+        pages.toggleTemplete = dot.gameObject.AddComponent<Toggle>();
+        pages.OnPageChanged = page => Console.WriteLine("  OnPageChanged(" + page + ")");
+
+        Console.WriteLine("PageView: content " + contentWidth + " wide in a view 300 wide; a frame runs Start");
+        Engine.RunFrame(0.1f);
+        string toggles = "";
+        for (int i = 1; i < indicators.childCount; i++)
+            toggles += indicators.GetChild(i).GetComponent<Toggle>().isOn ? " on" : " off";
+        Console.WriteLine("  " + (indicators.childCount - 1) + " toggles:" + toggles + "; scroll horizontal " + scroll.horizontal + ", vertical " + scroll.vertical);
+        return scroll;
+    }
+
+    static void Ease(ScrollRect scroll, string step)
+    {
+        Console.Write(step + ", then horizontalNormalizedPosition each frame:");
+        for (int frame = 0; frame < 8; frame++)
+        {
+            Engine.RunFrame(0.1f);
+            Console.Write(" " + scroll.horizontalNormalizedPosition.ToString("0.###"));
+        }
+        Console.WriteLine();
+    }
+
+    static void Drag(ScrollRect scroll, float distance)
+    {
+        PageView pages = scroll.GetComponent<PageView>();
+        PointerEventData data = new PointerEventData();
+        data.pressPosition = new Vector2(400, 300);
+        data.position = data.pressPosition;
+        pages.OnBeginDrag(data);
+        for (int step = 0; step < 4; step++)
+        {
+            scroll.content.anchoredPosition.x += distance / 4;
+            data.position.x += distance / 4;
+            pages.OnDrag(data);
+        }
+        pages.OnEndDrag(data);
+        Ease(scroll, "drag of " + distance + " pixels");
+    }
+
     static void RunPages(RectTransform canvas)
     {
+        ScrollRect scroll = MakePages(canvas, 900);
+        Drag(scroll, -100);
+        Drag(scroll, -200);
+        Drag(scroll, 200);
+        Drag(scroll, 200);
+        scroll.GetComponent<PageView>().SetPageIndex(1);
+        Ease(scroll, "SetPageIndex(1)");
+        MakePages(canvas, 300);
     }
 }
