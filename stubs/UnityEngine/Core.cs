@@ -97,7 +97,6 @@ namespace UnityEngine
             copy.activeSelf = source.activeSelf;
             foreach (Component component in source.components)
                 copy.Attach(component.Copy());
-            copy.transform.parentValue = null;
             copy.transform.children = new List<Transform>();
             copy.transform.parent = parent;
             foreach (Transform child in source.transform.children)

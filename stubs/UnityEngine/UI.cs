@@ -25,16 +25,13 @@ namespace UnityEngine.UI
         /// </summary>
         public float horizontalNormalizedPosition
         {
-            get
-            {
-                float hidden = content.rect.width - viewport.rect.width;
-                return hidden <= 0 ? 0 : (viewport.rect.x - contentLeft) / hidden;
-            }
-            set
-            {
-                float hidden = content.rect.width - viewport.rect.width;
-                content.anchoredPosition.x += viewport.rect.x - value * hidden - contentLeft;
-            }
+            get { return hiddenWidth <= 0 ? 0 : (viewport.rect.x - contentLeft) / hiddenWidth; }
+            set { content.anchoredPosition.x += viewport.rect.x - value * hiddenWidth - contentLeft; }
+        }
+
+        private float hiddenWidth
+        {
+            get { return content.rect.width - viewport.rect.width; }
         }
 
         private float contentLeft
