@@ -16,6 +16,7 @@ namespace UnityEngine.UI
         private float targethorizontal = 0;
         private float perValue = 0;
         private bool isDrag = false;
+        private int beginDragIndex = 0;
         private ScrollRect rect;
         private int maxPageNum = 0;
         private Vector2 cacehSize = Vector2.zero;
@@ -64,6 +65,7 @@ namespace UnityEngine.UI
             if (maxPageNum <= 1)
                 return;
             isDrag = true;
+            beginDragIndex = currentPageIndex;
         }
 
         public void OnDrag(PointerEventData eventData)
@@ -85,16 +87,16 @@ namespace UnityEngine.UI
 
             Vector2 distance = eventData.position - eventData.pressPosition; //方向  
             int index = currentPageIndex == -1 ? 0 : currentPageIndex;
-            // A swipe of more than 150 pixels moves exactly one page. A shorter one keeps the page
-            // picked during the drag.
+            // A swipe of more than 150 pixels moves exactly one page from the page the drag began
+            // on. A shorter one keeps the page picked during the drag.
             if (distance.x > 150)
             {
-                index--;
+                index = beginDragIndex - 1;
                 if (index < 0) index = 0;
             }
             else if (distance.x < -150)
             {
-                index++;
+                index = beginDragIndex + 1;
                 if (index >= maxPageNum) index = maxPageNum - 1;
             }
 

@@ -86,15 +86,16 @@ public class PageViewTests
     }
 
     [Theory]
-    [InlineData(0.3f, -200, 2)]
-    [InlineData(0.3f, 200, 0)]
-    [InlineData(0f, 200, 0)]
-    [InlineData(1f, -200, 2)]
-    [InlineData(0.3f, -100, 1)]
-    [InlineData(0.3f, 100, 1)]
-    public void OnEndDragSwipesOnePageOnFromTheDraggedPage(float normalizedPosition, float distance, int page)
+    [InlineData(0, 0.3f, -200, 1)]
+    [InlineData(2, 0.7f, 200, 1)]
+    [InlineData(0, 0f, 200, 0)]
+    [InlineData(2, 1f, -200, 2)]
+    [InlineData(0, 0.3f, -100, 1)]
+    [InlineData(0, 0.3f, 100, 1)]
+    public void OnEndDragSwipesOnePageFromThePageTheDragBeganOn(int startPage, float normalizedPosition, float distance, int page)
     {
         MakePages(900);
+        pages.SetPageIndex(startPage);
 
         PointerEventData data = DragTo(normalizedPosition);
         data.pressPosition = new Vector2(400, 300);
