@@ -82,7 +82,7 @@ namespace UnityEngine.UI
             if (repaint)
             {
                 // While a GoToCell tween runs, Reset rebuilds every frame so the cells follow the
-                // moving content. Once the tween is over, only the cheaper Build2 recycling runs.
+                // moving content. Once the tween is over, only the cheaper Recycle runs.
                 if (deltaTweenTime > 0)
                 {
                     deltaTweenTime -= Time.deltaTime;
@@ -93,7 +93,7 @@ namespace UnityEngine.UI
                 }
                 else
                 {
-                    Build2();
+                    Recycle();
                 }
             }
         }
@@ -153,7 +153,7 @@ namespace UnityEngine.UI
         /// cell at row 12 above top moves to row 7. Only one axis is handled per cell per frame, so
         /// a very fast scroll can leave cells to be fixed on later frames.
         /// </summary>
-        void Build2()
+        void Recycle()
         {
             BorderHandle();
 
