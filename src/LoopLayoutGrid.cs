@@ -38,11 +38,11 @@ namespace UnityEngine.UI
         /// Arguments are the data index, the cell transform, and the slot index in the pool. For a
         /// slot past totalCount the create callback still fires, with an out-of-range index.
         /// </summary>
-        public Action<int, Transform, int> onRefreshCellCall;//params indedx, item Transform, cache index
-        public Action<int, Transform, int> onCreateCellCall;//params indedx, item Transform, cache index
-        private List<RectTransform> lis = new List<RectTransform>();
+        public Action<int, Transform, int> onRefreshCellCall;//params index, item Transform, cache index
+        public Action<int, Transform, int> onCreateCellCall;//params index, item Transform, cache index
+        private List<RectTransform> cells = new List<RectTransform>();
         /// <summary>
-        /// Parallel to lis: for each pooled cell, its grid slot as column + row * cols, in layout
+        /// Parallel to cells: for each pooled cell, its grid slot as column + row * cols, in layout
         /// space with row 0 at the bottom.
         /// </summary>
         private List<int> viewIndexArr = new List<int>();
@@ -135,13 +135,13 @@ namespace UnityEngine.UI
             }
 
             // The pool shrinks when fewer cells are needed, for example after totalCount drops.
-            if (lis.Count > index)
+            if (cells.Count > index)
             {
-                for (int i = lis.Count - 1; i >= index; i--)
+                for (int i = cells.Count - 1; i >= index; i--)
                 {
                     viewIndexArr.RemoveAt(i);
-                    GameObject trsTemp = lis[i].gameObject;
-                    lis.RemoveAt(i);
+                    GameObject trsTemp = cells[i].gameObject;
+                    cells.RemoveAt(i);
                     Destroy(trsTemp);
                 }
             }
@@ -157,10 +157,10 @@ namespace UnityEngine.UI
         {
             BorderHandle();
 
-            for (int capture = 0; capture < viewIndexArr.Count; capture++)
+            for (int index = 0; index < viewIndexArr.Count; index++)
             {
-                currRow = viewIndexArr[capture] / cols;
-                currCol = viewIndexArr[capture] % cols;
+                currRow = viewIndexArr[index] / cols;
+                currCol = viewIndexArr[index] % cols;
 
                 if (currRow >= top && newValue.y < oldValue.y)
                 {
@@ -191,8 +191,8 @@ namespace UnityEngine.UI
                     continue;
                 }
 
-                viewIndexArr[capture] = currCol + currRow * cols;
-                Refresh(lis[capture], currCol, currRow, capture, false);
+                viewIndexArr[index] = currCol + currRow * cols;
+                Refresh(cells[index], currCol, currRow, index, false);
             }
             // This must run after the loop, so the next frame compares against this frame's
             // position.
@@ -214,21 +214,21 @@ namespace UnityEngine.UI
             left = Mathf.Max(0, Mathf.FloorToInt((newValue.x - visualAreaSize.x * 0.5f - bottomLeft.x) / size.x));
         }
 
-        void Create(int inde, int c, int r)
+        void Create(int index, int c, int r)
         {
-            if (lis.Count > inde)
+            if (cells.Count > index)
             {
-                trs = lis[inde];
-                viewIndexArr[inde] = c + r * cols;
+                trs = cells[index];
+                viewIndexArr[index] = c + r * cols;
             }
             else
             {
                 trs = Instantiate(template, transform);
                 trs.gameObject.SetActive(true);
-                lis.Add(trs);
+                cells.Add(trs);
                 viewIndexArr.Add(c + r * cols);
             }
-            Refresh(trs, c, r, inde, true);
+            Refresh(trs, c, r, index, true);
         }
 
         int tempC = 0;
