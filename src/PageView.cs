@@ -13,13 +13,13 @@ namespace UnityEngine.UI
     public class PageView : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         private int currentPageIndex = -1;
-        private float targethorizontal = 0;
+        private float targetHorizontal = 0;
         private float perValue = 0;
         private bool isDrag = false;
         private int beginDragIndex = 0;
-        private ScrollRect rect;
+        private ScrollRect scrollRect;
         private int maxPageNum = 0;
-        private Vector2 cacehSize = Vector2.zero;
+        private Vector2 cacheSize = Vector2.zero;
         /// <summary>
         /// Normalized scroll position of each page. For example, with 3 pages: 0, 0.5, 1.
         /// </summary>
@@ -47,7 +47,7 @@ namespace UnityEngine.UI
             if (index == currentPageIndex)
                 return;
 
-            targethorizontal = posList[index];
+            targetHorizontal = posList[index];
             currentPageIndex = index;
             if (toggleList.Count > 0)
             {
@@ -74,7 +74,7 @@ namespace UnityEngine.UI
                 return;
 
             // Rounds to the nearest page, so the indicator follows the finger while dragging.
-            int index = (int)((rect.horizontalNormalizedPosition + perValue * 0.5f) / perValue);
+            int index = (int)((scrollRect.horizontalNormalizedPosition + perValue * 0.5f) / perValue);
             if (index < 0 || index >= posList.Count)
                 return;
             SetPageIndex(index);
@@ -110,9 +110,9 @@ namespace UnityEngine.UI
 
         void Start()
         {
-            rect = transform.GetComponent<ScrollRect>();
-            cacehSize = new Vector2(cacheTransform.rect.width, cacheTransform.rect.height);
-            maxPageNum = Mathf.CeilToInt(cacehSize.x / transform.GetComponent<RectTransform>().rect.width);
+            scrollRect = transform.GetComponent<ScrollRect>();
+            cacheSize = new Vector2(cacheTransform.rect.width, cacheTransform.rect.height);
+            maxPageNum = Mathf.CeilToInt(cacheSize.x / transform.GetComponent<RectTransform>().rect.width);
             toggleList = new List<Toggle>();
             if (maxPageNum > 1 && toggleTemplete != null)
             {
@@ -153,8 +153,8 @@ namespace UnityEngine.UI
             {
                 // Eases toward the target page. This is frame-rate dependent, and a larger
                 // smooting value snaps faster.
-                rect.horizontalNormalizedPosition = Mathf.Lerp(
-                    rect.horizontalNormalizedPosition, targethorizontal, Time.deltaTime * smooting);
+                scrollRect.horizontalNormalizedPosition = Mathf.Lerp(
+                    scrollRect.horizontalNormalizedPosition, targetHorizontal, Time.deltaTime * smooting);
             }
         }
     }
