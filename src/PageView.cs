@@ -36,8 +36,7 @@ namespace UnityEngine.UI
             posList.Clear();
             for (int i = 0; i < maxPageNum; i++)
             {
-                float dis = i * perValue;
-                posList.Add(dis);
+                posList.Add(i * perValue);
             }
         }
 
@@ -131,11 +130,10 @@ namespace UnityEngine.UI
             perValue = maxPageNum == 1 ? 1 : 1f / (maxPageNum - 1);
             if (maxPageNum <= 1)
             {
-                ScrollRect scrollView = transform.GetComponent<ScrollRect>();
-                if (scrollView != null)
+                if (scrollRect != null)
                 {
-                    scrollView.horizontal = false;
-                    scrollView.vertical = false;
+                    scrollRect.horizontal = false;
+                    scrollRect.vertical = false;
                 }
             }
 
